@@ -1,0 +1,10 @@
+namespace evdeVo.Views
+{
+    public class BasicPage
+    {
+        public BasicPage()
+        {
+
+        }
+    }
+}
