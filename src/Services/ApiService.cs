@@ -14,7 +14,7 @@ namespace evdeVo.Services
         }
         public async Task<List<KonNovedad>> GetNovedades(string website)
         {
-            Uri uri = new Uri("https://www.courier-site.example/wp-json/konocimiento/v1/novedades?website=" + website);
+            Uri uri = new Uri(Global.WEBGarteNor + "wp-json/konocimiento/v1/novedades?website=" + website);
             var response = await _client.GetAsync(uri);
             var result = await response.Content.ReadAsStringAsync();
             var novedades = JsonSerializer.Deserialize<List<KonNovedad>>(result);

@@ -1,4 +1,5 @@
 using evdeVo.Models;
+using evdeVo.Views;
 using System.Net.Http;
 using System.Text.Json;
 
