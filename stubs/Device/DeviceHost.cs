@@ -124,7 +124,7 @@ public class DeviceHost
         var controller = (IShellController)_shell!;
         var item = controller.GenerateFlyoutGrouping().SelectMany(group => group)
             .FirstOrDefault(e => (e as BaseShellItem)?.Title == title || (e as MenuItem)?.Text == title);
-        if (item == null || _shell.FlyoutBehavior == FlyoutBehavior.Disabled || Shell.GetFlyoutBehavior(CurrentPage) == FlyoutBehavior.Disabled)
+        if (item == null || Shell.GetFlyoutBehavior(CurrentPage) == FlyoutBehavior.Disabled)
             Print("no button or menu item " + title);
         else
             controller.OnFlyoutItemSelected(item);
@@ -152,7 +152,8 @@ public class DeviceHost
         alert.SetResult(accept);
     }
 
-    /// <summary>Runs the app's work until it is idle, an alert waits, or nothing came for a second.</summary>
+    /// <summary>Runs the app's work until it is idle, an alert waits, or nothing came for two seconds
+    /// (a countdown such as LoaderPage's is left running).</summary>
     void Settle()
     {
         var quiet = Stopwatch.StartNew();
@@ -163,7 +164,7 @@ public class DeviceHost
                 quiet.Restart();
             else if (_openAlert != null
                 || (_loop.Operations == 0 && _loop.Timers == 0 && quiet.ElapsedMilliseconds > 50)
-                || quiet.ElapsedMilliseconds > 1000)
+                || quiet.ElapsedMilliseconds > 2000)
                 return;
         }
     }
