@@ -20,8 +20,7 @@ public class DeviceHost
     public string Start()
     {
         SynchronizationContext.SetSynchronizationContext(_loop);
-        var dispatcher = new DeviceDispatcher(_loop);
-        DispatcherProvider.SetCurrent(dispatcher);
+        DispatcherProvider.SetCurrent(new DeviceDispatcher(_loop));
         DependencyService.Register<IFontNamedSizeService, DeviceFontSizes>();
         SetDefault(typeof(Preferences), new DevicePreferences(Environment.GetEnvironmentVariable("EVDEVO_PREFERENCES")
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "evdeVo", "preferences.json")));
@@ -48,7 +47,7 @@ public class DeviceHost
     public string Run(string line)
     {
         SynchronizationContext.SetSynchronizationContext(_loop);
-        while (_loop.RunOne(TimeSpan.Zero)) { }
+        while (RunSafely(TimeSpan.Zero)) { }
         string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         string command = words.Length > 0 ? words[0] : "";
         string argument = words.Length > 1 ? words[1].Trim() : "";
