@@ -24,8 +24,6 @@ public class ApiServer
         Task.Run(Serve);
     }
 
-    public void Stop() => _listener.Stop();
-
     async Task Serve()
     {
         while (_listener.IsListening)
