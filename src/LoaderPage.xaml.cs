@@ -21,6 +21,7 @@ public partial class LoaderPage : ContentPage
     /// The leading "?" plus the "&amp;" added below gives "loader?&amp;fromMobileApp=true".
     /// </summary>
     readonly string _webviewPageURL = Global.WEBGarteNor + "loader?";
+    CancellationTokenSource _countdown = new();
 
     public LoaderPage()
     {
@@ -50,14 +51,18 @@ public partial class LoaderPage : ContentPage
 
     private void LoaderTapped(object sender, TappedEventArgs args)
     {
-        // A tap can redirect before the timer ends; the timer still fires later.
+        // A tap redirects before the timer ends and cancels the countdown.
+        _countdown.Cancel();
+        Duration = 0;
         AfterLoader();
     }
 
     private async void DelayRedirect() 
     {
+        _countdown = new CancellationTokenSource();
         // Casting first truncates fractions: 2.7 becomes a 2000 ms wait.
-        await Task.Delay((int)Duration * 1000);
+        try { await Task.Delay((int)Duration * 1000, _countdown.Token); }
+        catch (TaskCanceledException) { return; }
         // Reset so returning to this page does not start another countdown.
         Duration = 0;
         AfterLoader();

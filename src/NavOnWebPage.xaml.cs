@@ -30,6 +30,8 @@ public partial class NavOnWebPage : ContentPage
             gotoBrowser = true;
             if (webQuery.status) webUrl += webQuery.url;
         }
+        // The query serves this visit alone.
+        webQuery = new();
         if (gotoBrowser)
         {
             Uri uri = new Uri(webUrl + "?fromMobileApp=true");

@@ -13,7 +13,7 @@ namespace evdeVo.Services
         public static void Login(tbUserID auth)
         {
             Preferences.Set("SessionUsr", auth.userName);
-            Preferences.Set("SessionPsw", auth.passWord);
+            SecureStorage.Default.SetAsync("SessionPsw", auth.passWord).Wait();
             Preferences.Set("SessionLanguage", auth.language);
             Preferences.Set("SessionHrefLang", auth.hreflang);
             isUserLogged = true;
@@ -40,7 +40,9 @@ namespace evdeVo.Services
         public static void Logout()
         {
             Preferences.Set("SessionUsr", "");
+            // Earlier versions kept the password in preferences.
             Preferences.Set("SessionPsw", "");
+            SecureStorage.Default.Remove("SessionPsw");
             Preferences.Set("SessionLanguage", "Spanish");
             Preferences.Set("SessionHrefLang", "");
             isUserLogged = false;
@@ -63,7 +65,7 @@ namespace evdeVo.Services
             {
                 tbUserID auth = new tbUserID();
                 auth.userName = Preferences.Get("SessionUsr", "");
-                auth.passWord = Preferences.Get("SessionPsw", "");
+                auth.passWord = SecureStorage.Default.GetAsync("SessionPsw").Result ?? Preferences.Get("SessionPsw", "");
                 auth.language = Preferences.Get("SessionLanguage", "Spanish");
                 auth.hreflang = Preferences.Get("SessionHrefLang", "");
                 return auth;

@@ -22,8 +22,10 @@ public class DeviceHost
         SynchronizationContext.SetSynchronizationContext(_loop);
         DispatcherProvider.SetCurrent(new DeviceDispatcher(_loop));
         DependencyService.Register<IFontNamedSizeService, DeviceFontSizes>();
-        SetDefault(typeof(Preferences), new DevicePreferences(Environment.GetEnvironmentVariable("EVDEVO_PREFERENCES")
-            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "evdeVo", "preferences.json")));
+        string preferences = Environment.GetEnvironmentVariable("EVDEVO_PREFERENCES")
+            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "evdeVo", "preferences.json");
+        SetDefault(typeof(Preferences), new DevicePreferences(preferences));
+        SetDefault(typeof(SecureStorage), new DeviceSecureStorage(Path.ChangeExtension(preferences, ".secure.json")));
         SetDefault(typeof(Browser), new DeviceBrowser(Print));
         Global.APIActual = Environment.GetEnvironmentVariable("EVDEVO_APIACTUAL") ?? Global.APIActual;
         Global.WEBGarteNor = Environment.GetEnvironmentVariable("EVDEVO_WEBGARTENOR") ?? Global.WEBGarteNor;

@@ -1,6 +1,6 @@
 // Stand-in for what Android and MAUI's platform layer give the app on a phone: the main thread's
-// dispatcher and timers, named font sizes, preferences kept in a file, the browser and the
-// native handlers. It renders nothing; DeviceHost prints the screen as text.
+// dispatcher and timers, named font sizes, preferences and secure storage kept in files, the
+// browser and the native handlers. It renders nothing; DeviceHost prints the screen as text.
 using System.Collections.Concurrent;
 using System.Text.Json;
 using Microsoft.Maui.Controls.Internals;
@@ -120,6 +120,18 @@ public class DevicePreferences(string path) : IPreferences
         Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path))!);
         File.WriteAllText(path, JsonSerializer.Serialize(_values));
     }
+}
+
+/// <summary>Secure storage, kept in a file apart from the preferences. The phone encrypts it with its
+/// keystore; this stand-in does not.</summary>
+public class DeviceSecureStorage(string path) : ISecureStorage
+{
+    readonly DevicePreferences _values = new(path);
+
+    public Task<string?> GetAsync(string key) => Task.FromResult(_values.ContainsKey(key) ? _values.Get<string?>(key, null) : null);
+    public Task SetAsync(string key, string value) { _values.Set(key, value); return Task.CompletedTask; }
+    public bool Remove(string key) { bool had = _values.ContainsKey(key); _values.Remove(key); return had; }
+    public void RemoveAll() => _values.Clear();
 }
 
 /// <summary>The system browser: prints the address it is asked to open.</summary>

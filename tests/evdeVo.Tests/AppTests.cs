@@ -117,6 +117,7 @@ public class AppTests : IDisposable
         SignIn("cliente@example.com", "Clave123");
         var user = AuthService.GetUserID();
         Assert.Equal(("cliente@example.com", "Clave123", "Spanish", "es-pa"), (user.userName, user.passWord, user.language, user.hreflang));
+        Assert.DoesNotContain("Clave123", File.ReadAllText(_preferences));
         Assert.StartsWith("== LoaderPage", _screen);
         Assert.Contains($"== HomePage\nweb: {Portal}Identity/Account/Login?usr=cliente%40example.com&psw=Clave123&DWBerPIxh3KI=SP&returnUrl=~/Index?fromMobileApp=true", Run("wait 3"));
 
@@ -171,7 +172,11 @@ public class AppTests : IDisposable
         Assert.Equal($"== HomePage\nweb: \n", Run("menu Mi casillero").ReplaceLineEndings("\n"));
     }
 
-    public void Dispose() => File.Delete(_preferences);
+    public void Dispose()
+    {
+        File.Delete(_preferences);
+        File.Delete(Path.ChangeExtension(_preferences, ".secure.json"));
+    }
 
     static int FreePort()
     {
