@@ -128,7 +128,7 @@ public class DeviceSecureStorage(string path) : ISecureStorage
 {
     readonly DevicePreferences _values = new(path);
 
-    public Task<string?> GetAsync(string key) => Task.FromResult(_values.ContainsKey(key) ? _values.Get<string?>(key, null) : null);
+    public Task<string?> GetAsync(string key) => Task.FromResult(_values.Get<string?>(key, null));
     public Task SetAsync(string key, string value) { _values.Set(key, value); return Task.CompletedTask; }
     public bool Remove(string key) { bool had = _values.ContainsKey(key); _values.Remove(key); return had; }
     public void RemoveAll() => _values.Clear();
