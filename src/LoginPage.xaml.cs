@@ -52,12 +52,8 @@ public partial class LoginPage : ContentPage
                     // and shows no message. A null usrData reaches the catch below as an error
                     // alert.
                     var usrData = await authService.AuthenticateUser(apiUsrToken, userName, passWord);
-                    string token = usrData.usrToken;
                     string hreflang = usrData.hreflang;
-                    string englishMessage = usrData.english_message;
-                    string spanishMessage = usrData.spanish_message;
                     string result = usrData.result;
-                    string codeResult = usrData.codeResult;
 
                     // Only the exact lowercase "ok" counts as success; any other result, including
                     // null, shows the retry message, and codeResult and the server's own messages
@@ -94,7 +90,6 @@ public partial class LoginPage : ContentPage
         }
         catch (Exception ex)
         {
-            string message = ex.Message;
             await DisplayAlert("Error", ex.Message, "OK");
         }
     }
