@@ -10,7 +10,6 @@ namespace evdeVo
     public partial class MainPage : ContentPage
     {
         public ApiService? apiService;
-        StackLayout accountLayout;
 
         public class CarouselItem
         {
@@ -51,9 +50,6 @@ namespace evdeVo
         public MainPage()
         {
             InitializeComponent();
-            // Stores the layout named in MainPage.xaml, which InitializeComponent must create
-            // first.
-            accountLayout = _accountLayout;
             apiService = App._apiService;
         }
 
@@ -64,7 +60,7 @@ namespace evdeVo
         {
             // Re-evaluated on every appearance, unlike the carousel, so the buttons follow sign-in
             // state even when updateNext is false.
-            accountLayout.IsVisible = !AuthService.isUserLogged;  // Ocultar registrar y login si está logeado
+            _accountLayout.IsVisible = !AuthService.isUserLogged;  // Ocultar registrar y login si está logeado
             if (updateNext)
             {
                 // Cleared before the await below, so a re-appearance during the fetch does not
