@@ -52,7 +52,6 @@ public partial class NavOnWebPage : ContentPage
             AfterLoader();
             return false;
         });
-        return;
     }
     public static async void GoToAsync(string url)
     {
