@@ -31,7 +31,7 @@ public class DeviceHost
         Global.WEBGarteNor = Environment.GetEnvironmentVariable("EVDEVO_WEBGARTENOR") ?? Global.WEBGarteNor;
 
         var mauiApp = MauiProgram.CreateMauiApp();
-        var app = (IApplication)mauiApp.Services.GetRequiredService<IApplication>();
+        var app = mauiApp.Services.GetRequiredService<IApplication>();
         _context = new MauiContext(new DeviceServices(mauiApp.Services, ShowAlert));
         var window = (Window)app.CreateWindow(new ActivationState(_context));
         var handler = new DeviceWindowHandler();
